@@ -1,0 +1,11 @@
+namespace RalviRel.Fixels.Core
+{
+    /// <summary>
+    /// Direction in which a transition runs between states.
+    /// </summary>
+    public enum TransitionDirection
+    {
+        Forward,
+        Backward
+    }
+}

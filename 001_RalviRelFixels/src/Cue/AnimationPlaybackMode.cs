@@ -1,0 +1,11 @@
+namespace RalviRel.Fixels.Cue
+{
+    /// <summary>
+    /// Direction in which animation frames are stepped through.
+    /// </summary>
+    public enum AnimationPlaybackMode
+    {
+        Forward,
+        Backward,
+    }
+}
