@@ -1,12 +1,9 @@
 using RalviRel.Fixels.Core;
 using RalviRel.Fixels.World;
 using RalviRel.Fixels.Input;
-using RalviRel.Fixels.Render.Nodes;
 using RalviRel.Algae;
-using RalviRel.Algae.Drawing;
 using RalviRel.Algae.Graphics;
 using RalviRel.Algae.Platform;
-using RalviRel.Algae.Content;
 
 namespace RalviRel.Fixels.Editor
 {

@@ -3,9 +3,6 @@ using System.Linq;
 
 namespace RalviRel.Fixels.Cue
 {
-	public enum AnimationPlaybackMode { Forward, Backward }
-	public enum AnimationLoopMode { Repeat, Once }
-
 	// Sequences call partial cues for a given frame.
 	public class Animation
 	{
@@ -106,15 +103,24 @@ namespace RalviRel.Fixels.Cue
 		}
 
 		/// <summary>
-		/// Repeat restarts at frame 0 going whichever way; Once flips the direction, so the
-		/// animation plays back the way it came instead of stopping.
+		/// Loop restarts at the start of frame 0 going forward, or at the end of the last frame
+		/// going backward; Rock flips the direction, so the animation plays back the way it came
+		/// instead of stopping.
 		/// </summary>
 		void LastFrame()
 		{
-			if ( LoopMode == AnimationLoopMode.Repeat )
+			if ( LoopMode == AnimationLoopMode.Loop )
 			{
-				currentFrame = 0;
-				currentTime = 0.0f;
+				if ( playbackMode == AnimationPlaybackMode.Forward )
+				{
+					currentFrame = 0;
+					currentTime = 0.0f;
+				}
+				else
+				{
+					currentFrame = events.Length - 1;
+					currentTime = FrameDuration;
+				}
 			}
 			else
 			{

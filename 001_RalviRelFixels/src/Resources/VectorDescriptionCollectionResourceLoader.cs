@@ -1,10 +1,8 @@
 using System;
 using System.Xml.Linq;
-using RalviRel.Algae.Serialization;
 using RalviRel.Fixels.Graphics;
 using RalviRel.Algae.Resources;
 using System.IO;
-using RalviRel.Fixels.Serialization;
 
 namespace RalviRel.Fixels.Resources
 {

@@ -2,7 +2,6 @@ using System;
 using RalviRel.Algae;
 using RalviRel.Fixels.Graphics;
 using RalviRel.Fixels.Resources;
-using RalviRel.Fixels.Util;
 
 namespace RalviRel.Fixels.World.Entities
 {

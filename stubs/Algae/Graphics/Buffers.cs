@@ -1,0 +1,115 @@
+// Stand-in for the maker's RalviRel.Algae engine, written from the project's calls: vertex and index
+// buffers. They keep the data given to them in memory.
+using System;
+
+namespace RalviRel.Algae.Graphics
+{
+    public enum VertexElementFormat
+    {
+        Vector2,
+        Vector3
+    }
+
+    public struct VertexElement
+    {
+        public int Offset;
+        public VertexElementFormat Format;
+        public int Index;
+        public string Name;
+
+        public VertexElement(int offset, VertexElementFormat format, int index, string name)
+        {
+            Offset = offset;
+            Format = format;
+            Index = index;
+            Name = name;
+        }
+    }
+
+    /// <summary>
+    /// The layout of one vertex.
+    /// </summary>
+    public class VertexDeclaration
+    {
+        public VertexElement[] Elements { get; private set; }
+        public int VertexSize { get; private set; }
+
+        public VertexDeclaration(params VertexElement[] elements)
+        {
+            Elements = elements;
+            foreach (VertexElement element in elements)
+            {
+                int size = element.Format == VertexElementFormat.Vector2 ? 8 : 12;
+                VertexSize = Math.Max(VertexSize, element.Offset + size);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The outputs of a fragment shader.
+    /// </summary>
+    public class FragmentDeclaration
+    {
+    }
+
+    public class VertexBuffer : IDisposable
+    {
+        public GraphicsDevice GraphicsDevice { get; private set; }
+        public Array Data { get; private set; }
+
+        public VertexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes)
+        {
+            GraphicsDevice = graphicsDevice;
+        }
+
+        public void SetData<T>(T[] data) where T : struct
+        {
+            Data = data;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class IndexBuffer : IDisposable
+    {
+        public GraphicsDevice GraphicsDevice { get; private set; }
+        public Array Data { get; private set; }
+
+        public IndexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes)
+        {
+            GraphicsDevice = graphicsDevice;
+        }
+
+        public void SetData<T>(T[] data) where T : struct
+        {
+            Data = data;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    /// <summary>
+    /// A vertex buffer, its layout and an index buffer, bound together for drawing.
+    /// </summary>
+    public class BufferBinding : IDisposable
+    {
+        public VertexDeclaration VertexDeclaration { get; private set; }
+        public VertexBuffer VertexBuffer { get; private set; }
+        public IndexBuffer IndexBuffer { get; private set; }
+
+        public BufferBinding(GraphicsDevice graphicsDevice, VertexDeclaration vertexDeclaration, VertexBuffer vertexBuffer, IndexBuffer indexBuffer)
+        {
+            VertexDeclaration = vertexDeclaration;
+            VertexBuffer = vertexBuffer;
+            IndexBuffer = indexBuffer;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
