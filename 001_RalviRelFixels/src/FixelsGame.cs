@@ -138,6 +138,11 @@ namespace RalviRel.Fixels
                     firstDrawInvoked = true;
             }
 
+            // The input read this frame has been seen, so the Just states become held ones.
+            InputManager.KeyboardState.Store();
+            InputManager.MouseState.Store();
+            InputManager.JoystickStates.Store();
+
             // Base update.
             base.Update();
         }

@@ -45,8 +45,20 @@ namespace RalviRel.Fixels.Core
             }
         }
 
+        /// <summary>
+        /// Advances the transition; overrides call the base method.
+        /// </summary>
         public virtual void Update(float delta)
         {
+            this.Transition.Update(delta);
+        }
+
+        /// <summary>
+        /// Starts exiting: the game drops the state once its transition is at rest.
+        /// </summary>
+        public void Exit()
+        {
+            this.IsExiting = true;
         }
 
         public virtual void Draw()

@@ -89,14 +89,14 @@ namespace RalviRel.Fixels.Cue
         private void Link()
         {
             // Check the type.
-            if (!(AnimatableInstance is I))
+            if (!(AnimatableInstance.Instance is I))
                 throw new InvalidCastException();
 
             // Get the information required.
-            PropertyInfo pi = AnimatableInstance.GetType().GetProperty(Property);
+            PropertyInfo pi = AnimatableInstance.Instance.GetType().GetProperty(Property);
 
             // Build an expression representing the setter.
-            var v1 = Expression.Parameter(AnimatableInstance.GetType());
+            var v1 = Expression.Parameter(AnimatableInstance.Instance.GetType());
             var v2 = Expression.Parameter(typeof(C));
             // GetProperty returns null for an unknown name, so the property must exist with a
             // public setter. Its type must be exactly C for the expression to build.
@@ -114,7 +114,7 @@ namespace RalviRel.Fixels.Cue
         public override void Apply(float mu)
         {
             // The setter is compiled once in Link, and each Apply only invokes it.
-            SetMethod(AnimatableInstance as I, Interpolate(mu));
+            SetMethod(AnimatableInstance.Instance as I, Interpolate(mu));
         }
     }
 

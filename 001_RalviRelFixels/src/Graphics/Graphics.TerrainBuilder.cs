@@ -150,12 +150,12 @@ namespace RalviRel.Fixels.Graphics
 						};
 						TerrainVertex bottomRightVertex = new TerrainVertex
 						{
-							Position = new Vector3( x + 1, topCellTopLeft, y + 1 ),
+							Position = new Vector3( x + 1, topCellTopLeft, y ),
 							Texture = new Vector2( x, topCellBottomLeft ),
 						};
 						TerrainVertex bottomLeftVertex = new TerrainVertex
 						{
-							Position = new Vector3( x + 1, topCellBottomLeft, y ),
+							Position = new Vector3( x + 1, topCellBottomLeft, y + 1 ),
 							Texture = new Vector2( x , topCellTopLeft ),
 						};
 						

@@ -56,13 +56,14 @@ namespace RalviRel.Fixels.Graphics
         public override void Duplicate(VectorDescription obj)
         {
             // The copy is shallow, so the Paths array and Collection are shared between both
-            // descriptions. Of the inherited members only World is copied, while Tint, Depth,
+            // descriptions. Of the inherited members World and Tint are copied, while Depth,
             // Priority and Tag keep the target's values.
             obj.Paths = Paths;
             obj.Collection = Collection;
             obj.Width = Width;
             obj.Height = Height;
             obj.World = World;
+            obj.Tint = Tint;
         }
     }
 }

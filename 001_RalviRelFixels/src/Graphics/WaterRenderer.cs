@@ -38,14 +38,14 @@ namespace RalviRel.Fixels.Graphics
 			waterPlaneVertexBuffer.SetData( vertices );
 
 			// Create the index buffer for the plane.
-			uint[] indices = new uint[ 6 * quality * quality ];
-			for ( int x = 0; x < quality; x++ )
+			uint[] indices = new uint[ 6 * ( quality - 1 ) * ( quality - 1 ) ];
+			for ( int x = 0; x < quality - 1; x++ )
 			{
-				for ( int y = 0; y < quality; y++ )
+				for ( int y = 0; y < quality - 1; y++ )
 				{
-					// Each point (x,y) owns the quad to its right and below, which reads vertex
-					// x+1 and row y+1.
-					int vertIndex = 6*(y * quality + x);
+					// Each point (x,y) but those of the last column and row owns the quad to its
+					// right and below, which reads vertex x+1 and row y+1.
+					int vertIndex = 6*(y * ( quality - 1 ) + x);
 					indices[ vertIndex ] = (uint) (y * quality + x);
 					indices[ vertIndex + 1 ] = (uint) ( ( y + 1 ) * quality + x );
 					indices[ vertIndex + 2 ] = (uint) ( y * quality + x + 1 );

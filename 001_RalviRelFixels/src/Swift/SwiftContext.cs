@@ -58,8 +58,7 @@ namespace RalviRel.Fixels.Swift
 		}
 
 		/// <summary>
-		/// Only direct children are drawn, with parent * Local. Grandchildren are reached only if a
-		/// child's own Draw recurses.
+		/// Draws the element, then each child in turn down the tree, with parent * Local.
 		/// </summary>
 		private void Draw(Matrix parent, Element element)
 		{
@@ -67,7 +66,7 @@ namespace RalviRel.Fixels.Swift
 
 			foreach (Element childElement in element.Elements)
 			{
-				childElement.Draw(parent * element.Transform.Local, this);
+				Draw(parent * element.Transform.Local, childElement);
 			}
 		}
 

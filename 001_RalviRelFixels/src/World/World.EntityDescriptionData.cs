@@ -121,7 +121,7 @@ namespace RalviRel.Fixels.World
 
 		/// <summary>
 		/// An unknown bone name is ignored. Data on the same bone is kept sorted by depth index so
-		/// it draws in that order. The result is always false.
+		/// it draws in that order. Returns whether the data was attached.
 		/// </summary>
 		public bool AttachDataToBone(string bone, int depthIndex, DescriptionData data)
 		{	
@@ -131,7 +131,7 @@ namespace RalviRel.Fixels.World
 				bones[index].Sort((a, b) => { return a.Index.CompareTo(b.Index); });
 			}
 
-			return false;
+			return index >= 0;
 		}
 
 		public void SetParticleArray(Particle[] particles)

@@ -24,16 +24,20 @@ namespace RalviRel.Fixels.World.Entities
             // create the only description
             Description.AddParticleDescription(Description.GetResource("Water/water"));
 
-            // One tile per TileSize of area: a 10 by 10 surface with TileSize 2 gives 50.
-            ParticleCount = (int)((Size.X * Size.Y) / TileSize);
+            // One tile every TileSize along each side: a 10 by 10 surface with TileSize 2 gives 25.
+            int columns = (int)System.Math.Ceiling(Size.X / TileSize);
+            int rows = (int)System.Math.Ceiling(Size.Y / TileSize);
+            ParticleCount = columns * rows;
 
-            // locate all the particles
+            // locate all the particles, from Position to Position + Size
             int i = 0;
             const float Pi = (float)System.Math.PI;
-            for (float x = Position.X; x < Size.X; x += TileSize)
+            for (int column = 0; column < columns; column++)
             {
-                for (float y = Position.Y; y < Size.Y; y += TileSize)
+                float x = Position.X + column * TileSize;
+                for (int row = 0; row < rows; row++)
                 {
+                    float y = Position.Y + row * TileSize;
                     // The plane's Y maps onto world Z, and every tile sits at the entity's Height.
                     Particles[i++] = new Particle
                     {
