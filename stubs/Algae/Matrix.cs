@@ -1,5 +1,6 @@
 // Stand-in for the maker's RalviRel.Algae engine, written from the project's calls: 4x4 matrices.
 using System;
+using System.Runtime.CompilerServices;
 
 namespace RalviRel.Algae
 {
@@ -33,28 +34,13 @@ namespace RalviRel.Algae
             M41 = m41; M42 = m42; M43 = m43; M44 = m44;
         }
 
+        /// <summary>
+        /// The fields in row order, so row r, column c is the (4r + c)th.
+        /// </summary>
         float this[int row, int column]
         {
-            get
-            {
-                switch (row * 4 + column)
-                {
-                    case 0: return M11; case 1: return M12; case 2: return M13; case 3: return M14;
-                    case 4: return M21; case 5: return M22; case 6: return M23; case 7: return M24;
-                    case 8: return M31; case 9: return M32; case 10: return M33; case 11: return M34;
-                    case 12: return M41; case 13: return M42; case 14: return M43; default: return M44;
-                }
-            }
-            set
-            {
-                switch (row * 4 + column)
-                {
-                    case 0: M11 = value; break; case 1: M12 = value; break; case 2: M13 = value; break; case 3: M14 = value; break;
-                    case 4: M21 = value; break; case 5: M22 = value; break; case 6: M23 = value; break; case 7: M24 = value; break;
-                    case 8: M31 = value; break; case 9: M32 = value; break; case 10: M33 = value; break; case 11: M34 = value; break;
-                    case 12: M41 = value; break; case 13: M42 = value; break; case 14: M43 = value; break; default: M44 = value; break;
-                }
-            }
+            get { return Unsafe.Add(ref M11, row * 4 + column); }
+            set { Unsafe.Add(ref M11, row * 4 + column) = value; }
         }
 
         public static Matrix operator *(Matrix a, Matrix b)

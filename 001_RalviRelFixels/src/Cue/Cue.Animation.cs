@@ -109,20 +109,7 @@ namespace RalviRel.Fixels.Cue
 		/// </summary>
 		void LastFrame()
 		{
-			if ( LoopMode == AnimationLoopMode.Loop )
-			{
-				if ( playbackMode == AnimationPlaybackMode.Forward )
-				{
-					currentFrame = 0;
-					currentTime = 0.0f;
-				}
-				else
-				{
-					currentFrame = events.Length - 1;
-					currentTime = FrameDuration;
-				}
-			}
-			else
+			if ( LoopMode == AnimationLoopMode.Rock )
 			{
 				if ( playbackMode == AnimationPlaybackMode.Forward )
 				{
@@ -133,16 +120,17 @@ namespace RalviRel.Fixels.Cue
 					currentFrame = 0;
 				}
 				Reverse();
-				if ( playbackMode == AnimationPlaybackMode.Forward )
-				{
-					currentFrame = 0;
-					currentTime = 0.0f;
-				}
-				else
-				{
-					currentFrame = events.Length - 1;
-					currentTime = FrameDuration;
-				}
+			}
+			// Both modes start again from the end that the current direction runs from.
+			if ( playbackMode == AnimationPlaybackMode.Forward )
+			{
+				currentFrame = 0;
+				currentTime = 0.0f;
+			}
+			else
+			{
+				currentFrame = events.Length - 1;
+				currentTime = FrameDuration;
 			}
 			// Raised each time the end is reached, in both loop modes.
 			if ( AnimationFinished != null )

@@ -52,12 +52,15 @@ namespace RalviRel.Algae.Graphics
     {
     }
 
-    public class VertexBuffer : IDisposable
+    /// <summary>
+    /// A buffer on the device; it keeps the array last given to SetData.
+    /// </summary>
+    public abstract class GraphicsBuffer : IDisposable
     {
         public GraphicsDevice GraphicsDevice { get; private set; }
         public Array Data { get; private set; }
 
-        public VertexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes)
+        protected GraphicsBuffer(GraphicsDevice graphicsDevice)
         {
             GraphicsDevice = graphicsDevice;
         }
@@ -72,22 +75,18 @@ namespace RalviRel.Algae.Graphics
         }
     }
 
-    public class IndexBuffer : IDisposable
+    public class VertexBuffer : GraphicsBuffer
     {
-        public GraphicsDevice GraphicsDevice { get; private set; }
-        public Array Data { get; private set; }
+        public VertexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes)
+            : base(graphicsDevice)
+        {
+        }
+    }
 
+    public class IndexBuffer : GraphicsBuffer
+    {
         public IndexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes)
-        {
-            GraphicsDevice = graphicsDevice;
-        }
-
-        public void SetData<T>(T[] data) where T : struct
-        {
-            Data = data;
-        }
-
-        public void Dispose()
+            : base(graphicsDevice)
         {
         }
     }
