@@ -62,6 +62,7 @@ namespace RalviRel.Fixels.World
 			{
 				desc = Description.Duplicate();
 				descriptions.Add( desc );
+				currentDescription++;
 			}
 
 			// The given transform is applied after the description's own world matrix.
