@@ -14,15 +14,11 @@ namespace RalviRel.Algae.Graphics
     {
         public int Offset;
         public VertexElementFormat Format;
-        public int Index;
-        public string Name;
 
         public VertexElement(int offset, VertexElementFormat format, int index, string name)
         {
             Offset = offset;
             Format = format;
-            Index = index;
-            Name = name;
         }
     }
 
@@ -31,12 +27,10 @@ namespace RalviRel.Algae.Graphics
     /// </summary>
     public class VertexDeclaration
     {
-        public VertexElement[] Elements { get; private set; }
         public int VertexSize { get; private set; }
 
         public VertexDeclaration(params VertexElement[] elements)
         {
-            Elements = elements;
             foreach (VertexElement element in elements)
             {
                 int size = element.Format == VertexElementFormat.Vector2 ? 8 : 12;
@@ -57,12 +51,10 @@ namespace RalviRel.Algae.Graphics
     /// </summary>
     public abstract class GraphicsBuffer : IDisposable
     {
-        public GraphicsDevice GraphicsDevice { get; private set; }
         public Array Data { get; private set; }
 
         protected GraphicsBuffer(GraphicsDevice graphicsDevice)
         {
-            GraphicsDevice = graphicsDevice;
         }
 
         public void SetData<T>(T[] data) where T : struct
@@ -96,13 +88,11 @@ namespace RalviRel.Algae.Graphics
     /// </summary>
     public class BufferBinding : IDisposable
     {
-        public VertexDeclaration VertexDeclaration { get; private set; }
         public VertexBuffer VertexBuffer { get; private set; }
         public IndexBuffer IndexBuffer { get; private set; }
 
         public BufferBinding(GraphicsDevice graphicsDevice, VertexDeclaration vertexDeclaration, VertexBuffer vertexBuffer, IndexBuffer indexBuffer)
         {
-            VertexDeclaration = vertexDeclaration;
             VertexBuffer = vertexBuffer;
             IndexBuffer = indexBuffer;
         }

@@ -11,15 +11,13 @@ namespace RalviRel.Algae.Graphics
         Fragment
     }
 
+    /// <summary>
+    /// The text of one shader stage; nothing compiles it.
+    /// </summary>
     public class ShaderSource
     {
-        public ShaderType Type { get; private set; }
-        public string Text { get; private set; }
-
         public ShaderSource(ShaderType type, string text)
         {
-            Type = type;
-            Text = text;
         }
     }
 
@@ -39,18 +37,10 @@ namespace RalviRel.Algae.Graphics
 
     public class Shader : IDisposable
     {
-        public VertexDeclaration VertexDeclaration { get; private set; }
-        public FragmentDeclaration FragmentDeclaration { get; private set; }
-        public ShaderSource FragmentSource { get; private set; }
-        public ShaderSource VertexSource { get; private set; }
         public Dictionary<string, ShaderParameter> Parameters { get; private set; }
 
         public Shader(GraphicsDevice graphicsDevice, VertexDeclaration vertexDeclaration, FragmentDeclaration fragmentDeclaration, ShaderSource fragment, ShaderSource vertex)
         {
-            VertexDeclaration = vertexDeclaration;
-            FragmentDeclaration = fragmentDeclaration;
-            FragmentSource = fragment;
-            VertexSource = vertex;
             Parameters = new Dictionary<string, ShaderParameter>();
         }
 

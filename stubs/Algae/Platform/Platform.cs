@@ -55,15 +55,11 @@ namespace RalviRel.Algae.Platform
     {
         public int Width { get; private set; }
         public int Height { get; private set; }
-        public bool IsFullscreen { get; private set; }
-        public int Samples { get; private set; }
 
         public DisplaySettings(int width, int height, bool fullscreen, int samples)
         {
             Width = width;
             Height = height;
-            IsFullscreen = fullscreen;
-            Samples = samples;
         }
     }
 
