@@ -17,8 +17,9 @@ namespace RalviRel.Fixels.Tests
   <bones>
     <bone name='body' parent='0' x='1' y='2' rotation='0' anchor-x='0' anchor-y='0'/>
     <bone name='arm' parent='1' x='0' y='0' rotation='0.5' anchor-x='3' anchor-y='0'/>
+    <bone name='hand' parent='2' x='1' y='0' rotation='0' anchor-x='0' anchor-y='0'/>
   </bones>
-  <z-order><reference bone='2'/><reference bone='1'/></z-order>
+  <z-order><reference bone='2'/><reference bone='1'/><reference bone='3'/></z-order>
   <animations>
     <animation name='Wave'>
       <frames>
@@ -87,8 +88,8 @@ namespace RalviRel.Fixels.Tests
         public void SkeletonFromFileBlendsEachFrameIntoTheNextAndCombinesChildWithParent()
         {
             var skeleton = Skeleton.FromStream(new MemoryStream(Encoding.UTF8.GetBytes(SkeletonXml)));
-            Assert.Equal(new[] { -1, 0 }, skeleton.Select(b => b.Parent));
-            Assert.Equal(new[] { 1, 0 }, skeleton.Select(b => b.Depth));
+            Assert.Equal(new[] { -1, 0, 1 }, skeleton.Select(b => b.Parent));
+            Assert.Equal(new[] { 1, 0, 2 }, skeleton.Select(b => b.Depth));
             Assert.Equal(1, skeleton.GetBoneIndexByName("arm"));
             Assert.Equal(-1, skeleton.GetBoneIndexByName("leg"));
             Assert.Null(skeleton.CreateAnimation("Run"));
@@ -98,6 +99,8 @@ namespace RalviRel.Fixels.Tests
             var pose = skeleton.CurrentPose;
             Assert.Equal(2.0f, pose[0].Transform.Position.X, 3);
             Assert.Equal(0.75f, pose[1].Transform.Angle, 3);
+            // The hand is in no frame, so it stays in its bind transform.
+            Assert.Equal(1.0f, pose[2].Transform.Position.X, 3);
             var tip = Vector3.Transform(new Vector3(4, 0, 0), pose.GetTransforms()[1]);
             Assert.Equal(5.0f + (float)Math.Cos(0.75), tip.X, 3);
             Assert.Equal(2.0f + (float)Math.Sin(0.75), tip.Y, 3);

@@ -145,12 +145,12 @@ namespace RalviRel.Fixels.Cue
 				foreach (var frameElement in frameElements)
 				{
 					// Every frame begins with a reference to each bone, so bones missing from a
-					// frame keep the default transform from BoneReference.
+					// frame get a zero offset and stay in their bind transform.
 					BoneReference[] boneReferences = new BoneReference[skeleton.bones.Length];
 
 					for (int j = 0; j < skeleton.bones.Length; j++)
 					{
-						boneReferences[j] = new BoneReference(skeleton.bones[j]);
+						boneReferences[j] = new BoneReference(skeleton.bones[j]) { Transform = new BoneTransform() };
 					}
 
 					var boneFrameElements = frameElement.Elements("bone-frame");
