@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using RalviRel.Algae;
 using RalviRel.Algae.Resources;
+using RalviRel.Fixels.Graphics;
 using RalviRel.Fixels.World;
 using RalviRel.Fixels.World.Entities;
 using Xunit;
@@ -44,7 +45,9 @@ namespace RalviRel.Fixels.Tests
             Assert.Equal(1f / 60f / 32f, ((Vector2)draw.Parameters["water_Time"]).X, 6);
 
             const int quality = 64;
-            Assert.Equal(quality * quality, draw.Binding.VertexBuffer.Data.Length);
+            var vertices = (WaterVertex[])draw.Binding.VertexBuffer.Data;
+            Assert.Equal(quality * quality, vertices.Length);
+            Assert.Equal(new Vector2(1f, 1f), vertices[quality * quality - 1].Position);
             var indices = (uint[])draw.Binding.IndexBuffer.Data;
             Assert.Equal(6 * (quality - 1) * (quality - 1), indices.Length);
             Assert.All(indices, i => Assert.InRange(i, 0u, (uint)(quality * quality - 1)));

@@ -29,8 +29,8 @@ namespace RalviRel.Fixels.Graphics
 				{
 					vertices[ y * quality + x ] = new WaterVertex
 					{
-						Position =  new Vector2( (float) x / (float) quality, (float) y / (float) quality ),
-						Parameter = new Vector2( (float) x / (float) quality, (float) y / (float) quality ),
+						Position =  new Vector2( (float) x / (float) ( quality - 1 ), (float) y / (float) ( quality - 1 ) ),
+						Parameter = new Vector2( (float) x / (float) ( quality - 1 ), (float) y / (float) ( quality - 1 ) ),
 					};
 				}
 			}
