@@ -1,5 +1,5 @@
 // Stand-in for the maker's RalviRel.Algae engine, written from the project's calls: shaders. Nothing
-// is compiled; a shader keeps its sources and the values set on its parameters.
+// is compiled; a shader keeps only its parameters and the last value set on each.
 using System;
 using System.Collections.Generic;
 
