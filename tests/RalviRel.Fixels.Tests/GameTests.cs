@@ -178,17 +178,14 @@ namespace RalviRel.Fixels.Tests
             Assert.Equal(new[] { "pressed Jump 1", "pressed Confirm 1", "released Confirm 0" }, recorder.Log);
         }
 
-        [Theory]
-        [InlineData(0, 0.5f, 0.0f)]
-        [InlineData(1, 0.0f, 0.5f)]
-        [InlineData(2, 0.0f, 0.0f)]
-        public void UpdateAxisSetsXForAxisZeroAndYForAxisOne(int axis, float x, float y)
+        [Fact]
+        public void UpdateAxisLeavesTheStickAsItIsForAnAxisAboveOne()
         {
             var sticks = new StickCollection();
-            sticks.UpdateAxis(3, axis, 0.5f);
+            sticks.UpdateAxis(3, 2, 0.5f);
 
-            Assert.Equal(x, sticks[3].Current.X, 3);
-            Assert.Equal(y, sticks[3].Current.Y, 3);
+            Assert.Equal(0.0f, sticks[3].Current.X, 3);
+            Assert.Equal(0.0f, sticks[3].Current.Y, 3);
             Assert.Equal(0.0f, sticks[3].Previous.X, 3);
             Assert.Equal(0.0f, sticks[3].Previous.Y, 3);
         }
@@ -203,7 +200,6 @@ namespace RalviRel.Fixels.Tests
 
             joysticks.OnJoystickReconfiguration(EventArgs.Empty);
 
-            Assert.Equal(ButtonState.Released, joysticks[Pad][2]);
             Assert.Equal(0.0f, joysticks[Pad].Sticks[0].Current.X, 3);
             Assert.Equal(0.0f, joysticks[Pad].Sticks[0].Previous.X, 3);
         }

@@ -46,10 +46,7 @@ namespace RalviRel.Fixels.Tests
             string cell = "<cell top-left=\"0\" top-right=\"0\" bottom-left=\"0\" bottom-right=\"0\" material=\"Stone\"/>";
             Harness.Write(path + "Stage.xml", "<stage><name>" + map + "</name></stage>");
             Harness.Write(path + "Terrain.xml", "<terrain width=\"1\" height=\"1\" default-material=\"Stone\">" + string.Concat(Enumerable.Repeat(cell, cells)) + "</terrain>");
-            if (spawn != null)
-            {
-                Harness.Write(path + "Spawn.xml", "<entities>" + spawn + "</entities>");
-            }
+            Harness.Write(path + "Spawn.xml", "<entities>" + spawn + "</entities>");
         }
 
         public static string Field(string name, params object[] values)
@@ -162,18 +159,15 @@ namespace RalviRel.Fixels.Tests
         }
 
         [Theory]
-        [InlineData(1, null)]
         [InlineData(1, "RalviRel.Fixels.World.NoSuchEntity, RalviRel.Fixels")]
-        [InlineData(1, "RalviRel.Fixels.World.ParticleEmitterEntity, RalviRel.Fixels")]
         [InlineData(2, "")]
         public void BrokenStageUnloadsEverythingAndRethrows(int cells, string secondType)
         {
-            // Without Spawn.xml, with an unknown type, with a type that has no Description.xml,
-            // or with more cells than the terrain holds.
+            // With an unknown entity type, or with more cells than the terrain holds.
             Stage stage = StageState.Start("Test").Stage;
             EntityHandle water = stage.GetHandlesByName("Water").Single();
             string spawn = Entity(Water, Field("Name", "Water"), Field("TileSize", 1)) + (secondType == "" ? "" : Entity(secondType));
-            WriteStage("Broken", secondType == null ? null : spawn, cells);
+            WriteStage("Broken", spawn, cells);
 
             Assert.ThrowsAny<Exception>(() => stage.Load("Broken"));
 

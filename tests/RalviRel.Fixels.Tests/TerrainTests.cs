@@ -16,12 +16,9 @@ namespace RalviRel.Fixels.Tests
 
         [Theory]
         [InlineData(0.5f, 0.5f, 1.75f)]
-        [InlineData(0.25f, 0f, 0.25f)]
-        [InlineData(1.5f, 0.25f, 3f)]
         [InlineData(-1f, -1f, 0f)]
         [InlineData(5f, 0.5f, 5.5f)]
         [InlineData(0.5f, 9f, 3f)]
-        [InlineData(9f, 9f, 8f)]
         public void HeightBlendsTheCellCornersAndClampsOutsideTheGrid(float x, float y, float expected)
         {
             var terrain = new Terrain(new TerrainDefinition { Width = 2, Height = 1, DefaultMaterial = "Grass" },

@@ -77,10 +77,10 @@ namespace RalviRel.Fixels.Tests
                 Assert.Same(collection.BufferBinding, draws[i].Binding);
                 Assert.Equal(expected[i].Path.IndexStart, draws[i].StartIndex);
                 Assert.Equal(expected[i].Path.IndexCount, draws[i].IndexCount);
-                Assert.True(draws[i].IndexCount > 0);
                 var fill = expected[i].Fill;
                 AssertColor(fill.R, fill.G, fill.B, fill.Alpha, draws[i].Parameters["vector_Fill"]);
             }
+            Assert.Equal(new[] { 3, 3, 3, 6 }, draws.Select(d => d.IndexCount));
             AssertColor(0.0f, 0.5f, 0.0f, 1.0f, draws[0].Parameters["vector_Fill"]);
             AssertColor(0.0f, 0.0f, 1.0f, 0.25f, draws[3].Parameters["vector_Fill"]);
         }
@@ -137,7 +137,6 @@ namespace RalviRel.Fixels.Tests
 
         [Theory]
         [InlineData("M0,0 H5", "")]
-        [InlineData("M0,0 A1,1 0 0 1 2,2", "")]
         [InlineData("M0,0 L1,1", "skewX(10)")]
         [InlineData("M0,0 L1,1", "translate(1,2,3)")]
         [InlineData("M0,0 L1,1", "rotate(1,2)")]

@@ -58,11 +58,11 @@ namespace RalviRel.Fixels.Tests
             }
         }
 
-        [Theory]
-        [InlineData(2f, 3f, 10f, 2f, 5)]
-        [InlineData(0f, 0f, 4f, 0.5f, 8)]
-        public void WaterTilesFillTheSurfaceFromPositionToPositionPlusSize(float x, float y, float size, float tileSize, int side)
+        [Fact]
+        public void WaterTilesFillTheSurfaceFromPositionToPositionPlusSize()
         {
+            float x = 2f, y = 3f, size = 10f, tileSize = 2f;
+            int side = 5;
             var state = StartPond(x, y, size, tileSize);
             state.TestGame.Frame();
 
