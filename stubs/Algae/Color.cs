@@ -62,10 +62,5 @@ namespace RalviRel.Algae
             int value = int.Parse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
             return new Color(((value >> 16) & 0xFF) / 255.0f, ((value >> 8) & 0xFF) / 255.0f, (value & 0xFF) / 255.0f);
         }
-
-        public override string ToString()
-        {
-            return string.Format("({0}, {1}, {2}, {3})", R, G, B, Alpha);
-        }
     }
 }

@@ -66,11 +66,6 @@ namespace RalviRel.Algae
         {
             return new Vector2(a.X * scale, a.Y * scale);
         }
-
-        public override string ToString()
-        {
-            return string.Format("({0}, {1})", X, Y);
-        }
     }
 
     /// <summary>
@@ -149,19 +144,9 @@ namespace RalviRel.Algae
             return new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         }
 
-        public static Vector3 operator -(Vector3 a)
-        {
-            return new Vector3(-a.X, -a.Y, -a.Z);
-        }
-
         public static Vector3 operator *(Vector3 a, float scale)
         {
             return new Vector3(a.X * scale, a.Y * scale, a.Z * scale);
-        }
-
-        public override string ToString()
-        {
-            return string.Format("({0}, {1}, {2})", X, Y, Z);
         }
     }
 

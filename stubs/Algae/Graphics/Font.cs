@@ -57,7 +57,7 @@ namespace RalviRel.Algae.Graphics
 
         public void Write(Font font, Vector2 position, float scale, Color color, string text)
         {
-            graphicsDevice.TextCalls.Add(new TextCall { Projection = projection, View = view, Color = color, Text = text });
+            graphicsDevice.TextCalls.Add(new TextCall { Projection = projection, View = view, Text = text });
         }
 
         public void Dispose()

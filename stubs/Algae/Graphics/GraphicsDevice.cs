@@ -78,7 +78,6 @@ namespace RalviRel.Algae.Graphics
     {
         public Matrix Projection { get; set; }
         public Matrix View { get; set; }
-        public Color Color { get; set; }
         public string Text { get; set; }
     }
 

@@ -9,13 +9,8 @@ namespace RalviRel.Algae.Platform
     /// </summary>
     public enum KeyCode
     {
-        Unknown,
-        Escape, Enter, Space, Tab, Backspace, Delete,
-        Up, Down, Left, Right,
-        LeftShift, RightShift, LeftControl, RightControl, LeftAlt, RightAlt,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        D0, D1, D2, D3, D4, D5, D6, D7, D8, D9,
-        F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12
+        Escape, Enter, Space,
+        Up, Down, Left, Right
     }
 
     public class KeyboardEventArgs : EventArgs
