@@ -90,6 +90,7 @@ namespace RalviRel.Fixels.Tests
         [InlineData("fill:#00ff00", "", "", 0.0f, 1.0f, 0.0f, 1.0f)]
         [InlineData("fill:#00ff00", "fill:#f00", "", 1.0f, 0.0f, 0.0f, 1.0f)]
         [InlineData("fill:#00ff00", "", "fill:#336699;fill-opacity:0.5", 0.2f, 0.4f, 0.6f, 0.5f)]
+        [InlineData("fill:#00ff00", "", "stroke:#000000;fill:none", 0.0f, 0.0f, 0.0f, 0.0f)]
         public void FillComesFromTheNearestAncestorOrIsBlack(string outer, string inner, string path, float r, float g, float b, float alpha)
         {
             var collection = Parse("<g id=\"outer\"" + Style(outer) + "><g id=\"inner\"" + Style(inner) + "><path d=\"M0,0 L1,0 L1,1 Z\"" + Style(path) + "/></g></g>");
@@ -107,6 +108,7 @@ namespace RalviRel.Fixels.Tests
         [InlineData("M0,0 l1,0 q1,4 3,0", 4.0f, 0.0f, 4.0f, 4.0f, 0.0f)]
         [InlineData("M0,0 C0,4 4,4 4,0", 4.0f, 0.0f, 3.0f, 4.0f, 0.0f)]
         [InlineData("M0,0 l1,0 c0,4 3,4 3,0", 4.0f, 0.0f, 3.0f, 4.0f, 0.0f)]
+        [InlineData("M1,1 l2,0 0,2 z l1,0", 1.0f, 0.0f, 2.0f, 2.0f, 2.0f)]
         public void PathCommandsPlaceTheirPoints(string d, float lastX, float lastY, float maxY, float width, float height)
         {
             var collection = Parse("<g id=\"g\"><path d=\"" + d + "\"/></g>");
@@ -117,6 +119,16 @@ namespace RalviRel.Fixels.Tests
             Assert.Equal(maxY, vertices.Max(v => v.Y), 3);
             Assert.Equal(width, description.Width, 3);
             Assert.Equal(height, description.Height, 3);
+        }
+
+        [Theory]
+        [InlineData("<g id=\"g\" transform=\"rotate(90)\"><path d=\"M0,0 L4,0 L4,2 Z\"/></g>")]
+        [InlineData("<g id=\"g\"><path transform=\"rotate(90)\" d=\"M0,0 L4,0 L4,2 Z\"/></g>")]
+        public void RotatedShapeIsBoundedByAllItsCorners(string body)
+        {
+            var description = Parse(body).GetDescription("g");
+            Assert.Equal(2.0f, description.Width, 3);
+            Assert.Equal(4.0f, description.Height, 3);
         }
 
         [Theory]

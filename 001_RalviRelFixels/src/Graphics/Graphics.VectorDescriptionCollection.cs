@@ -98,8 +98,10 @@ namespace RalviRel.Fixels.Graphics
 
 				var path = child as SvgPath;
 				Vector2 last = Vector2.Zero;
+				Vector2 start = Vector2.Zero;
 				// Points are transformed for output, but last stays in untransformed path space so
-				// relative commands add to raw coordinates.
+				// relative commands add to raw coordinates. A close takes last back to start, the
+				// first point of the subpath.
 				var localTransform = transform * path.Transform;
 				PathInfo component = new PathInfo();
 				// Vertex and index counts before and after the commands bound this path's range
@@ -108,6 +110,9 @@ namespace RalviRel.Fixels.Graphics
 				component.IndexStart = pathBuilder.CurrentIndicesCount;
 
 				for (int i = 0; i < path.Commands.Length; i++) {
+					if (path.Commands[i].Command == SvgPathCommandType.End) {
+						last = start;
+					}
 					// A command may carry several argument sets; j advances by the argument count
 					// of each segment type.
 					for (int j = 0; j < path.Commands[i].Arguments.Length; ) {
@@ -118,6 +123,7 @@ namespace RalviRel.Fixels.Graphics
 								// further points are drawn as lines.
 								if (j == 0) {
 									pathBuilder.MoveTo(absMoveTo);
+									start = path.Commands[i].Arguments[j];
 								} else {
 									pathBuilder.LineTo(absMoveTo);
 								}
@@ -129,6 +135,7 @@ namespace RalviRel.Fixels.Graphics
 								var relMoveTo = Vector2.Transform(path.Commands[i].Arguments[j] + last, localTransform);
 								if (j == 0) {
 									pathBuilder.MoveTo(relMoveTo);
+									start = path.Commands[i].Arguments[j] + last;
 								} else {
 									pathBuilder.LineTo(relMoveTo);
 								}

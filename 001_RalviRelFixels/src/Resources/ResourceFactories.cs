@@ -25,7 +25,8 @@ namespace RalviRel.Fixels.Resources
 
         /// <summary>
         /// Box around the points the path reaches, then mapped through Transform. Curves add only
-        /// their end point; control points are not taken in.
+        /// their end point; control points are not taken in. A close returns the current point to
+        /// the start of its subpath, as the SVG path rules say.
         /// </summary>
         public override SvgBounds GetBounds()
         {
@@ -33,8 +34,13 @@ namespace RalviRel.Fixels.Resources
             // Relative coordinates are offsets from the last end point, which starts at the
             // origin.
             var last = Vector2.Zero;
+            var start = Vector2.Zero;
             foreach (var command in this.Commands)
             {
+                if (command.Command == SvgPathCommandType.End)
+                {
+                    last = start;
+                }
                 // One command letter may carry several argument groups. For example, "l1,0 0,1"
                 // gives two line segments, each relative to the end of the one before.
                 int i = 0;
@@ -47,6 +53,10 @@ namespace RalviRel.Fixels.Resources
                             var v0 = command.Arguments[i];
                             bounds = bounds.Expand(v0);
                             last = v0;
+                            if (i == 0 && command.Command == SvgPathCommandType.AbsoluteMoveTo)
+                            {
+                                start = v0;
+                            }
                             i++;
                             break;
                         case SvgPathCommandType.RelativeMoveTo:
@@ -54,6 +64,10 @@ namespace RalviRel.Fixels.Resources
                             var v1 = command.Arguments[i] + last;
                             bounds = bounds.Expand(v1);
                             last = v1;
+                            if (i == 0 && command.Command == SvgPathCommandType.RelativeMoveTo)
+                            {
+                                start = v1;
+                            }
                             i++;
                             break;
                         case SvgPathCommandType.AbsoluteCubicCurve:
@@ -94,10 +108,7 @@ namespace RalviRel.Fixels.Resources
                 }
             }
 
-            bounds.TopLeft = Vector2.Transform(bounds.TopLeft, this.Transform);
-            bounds.BottomRight = Vector2.Transform(bounds.BottomRight, this.Transform);
-
-            return bounds;
+            return bounds.Transform(this.Transform);
         }
 
         public override void FromXElement(XElement element, SvgIdentifierCollection identifiers)

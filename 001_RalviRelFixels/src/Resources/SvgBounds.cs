@@ -55,6 +55,22 @@ namespace RalviRel.Fixels.Resources
 		}
 
 		/// <summary>
+		/// Maps all four corners through the matrix and returns the box around them, so a rotation
+		/// or a mirroring still gives the minimum at the top left. An empty box stays empty.
+		/// </summary>
+		public SvgBounds Transform( Matrix matrix )
+		{
+			if ( Left > Right )
+			{
+				return this;
+			}
+			return Invalid.Expand( Vector2.Transform( TopLeft, matrix ) )
+				.Expand( Vector2.Transform( BottomRight, matrix ) )
+				.Expand( Vector2.Transform( new Vector2( Right, Top ), matrix ) )
+				.Expand( Vector2.Transform( new Vector2( Left, Bottom ), matrix ) );
+		}
+
+		/// <summary>
 		/// Starts inverted so the first Expand gives exactly the added point or box; Width and
 		/// Height are negative until then.
 		/// </summary>

@@ -19,12 +19,7 @@ namespace RalviRel.Fixels.Resources
 				bounds = bounds.Expand(element.GetBounds());
 			}
 
-			// Only the two corners are transformed, so a rotation can leave the box no longer
-			// axis-aligned and can swap which corner is the minimum.
-			bounds.TopLeft = Vector2.Transform(bounds.TopLeft, Transform);
-			bounds.BottomRight = Vector2.Transform(bounds.BottomRight, Transform);
-
-			return bounds;
+			return bounds.Transform(Transform);
 		}
 
 		public override void FromXElement(XElement element, SvgIdentifierCollection identifiers)

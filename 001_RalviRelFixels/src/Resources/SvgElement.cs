@@ -85,7 +85,8 @@ namespace RalviRel.Fixels.Resources
 		public void ParseStyle(XAttribute attribute)
 		{
 			// Only hex colours of three to six digits are read; named colours or rgb() give an
-			// empty match and fall back to black.
+			// empty match and fall back to black. A fill of none leaves the shape unfilled, drawn
+			// with no opacity.
 			string fill = Regex.Match(attribute.Value, @"fill\s*:\s*#([0-9A-Fa-f]{3,6})").Groups[1].Value;
 			string fillOpacity = Regex.Match(attribute.Value, @"fill-opacity\s*:\s*([-+]?[0-9]*\.?[0-9]+([eE][-+]?[0-9]+)?)").Groups[1].Value;
 
@@ -97,6 +98,11 @@ namespace RalviRel.Fixels.Resources
 			if (string.IsNullOrEmpty(fillOpacity))
 			{
 				fillOpacity = "1.0";
+			}
+
+			if (Regex.IsMatch(attribute.Value, @"fill\s*:\s*none"))
+			{
+				fillOpacity = "0";
 			}
 
 			// Opacity is parsed with the invariant culture so "0.5" reads the same on every
