@@ -141,22 +141,22 @@ namespace RalviRel.Fixels.Graphics
 						TerrainVertex topRightVertex = new TerrainVertex
 						{
 							Position = new Vector3( x + 1, cellTopRight, y ),
-							Texture = new Vector2( x, cellBottomRight ),
+							Texture = new Vector2( x, cellTopRight ),
 						};
 						TerrainVertex topLeftVertex = new TerrainVertex
 						{
 							Position = new Vector3( x + 1, cellBottomRight, y + 1 ),
-							Texture = new Vector2( x + 1, cellTopRight ), 
+							Texture = new Vector2( x + 1, cellBottomRight ), 
 						};
 						TerrainVertex bottomRightVertex = new TerrainVertex
 						{
 							Position = new Vector3( x + 1, topCellTopLeft, y ),
-							Texture = new Vector2( x, topCellBottomLeft ),
+							Texture = new Vector2( x, topCellTopLeft ),
 						};
 						TerrainVertex bottomLeftVertex = new TerrainVertex
 						{
 							Position = new Vector3( x + 1, topCellBottomLeft, y + 1 ),
-							Texture = new Vector2( x , topCellTopLeft ),
+							Texture = new Vector2( x + 1, topCellBottomLeft ),
 						};
 						
 						// This wall's corners are given in a different order from the others, so
@@ -233,7 +233,8 @@ namespace RalviRel.Fixels.Graphics
 
 		/// <summary>
 		/// Splits the wall into two triangles and keeps only those with area, so a wall where just
-		/// one corner differs in height becomes one triangle, not a degenerate quad.
+		/// one corner differs in height becomes one triangle, not a degenerate quad. With flip, a
+		/// lone triangle is wound the other way round, as AddQuad winds both.
 		/// </summary>
 		void AddWall( TerrainVertex topRightVertex, TerrainVertex topLeftVertex,
 			TerrainVertex bottomRightVertex, TerrainVertex bottomLeftVertex, bool flip )
@@ -254,11 +255,11 @@ namespace RalviRel.Fixels.Graphics
 			// added.
 			if ( trianglePower1 < float.Epsilon && trianglePower2 > float.Epsilon )
 			{
-				wallsGroup.AddTriangle( topRightVertex, bottomRightVertex, bottomLeftVertex );
+				wallsGroup.AddTriangle( topRightVertex, flip ? bottomLeftVertex : bottomRightVertex, flip ? bottomRightVertex : bottomLeftVertex );
 			}
 			else if ( trianglePower2 < float.Epsilon && trianglePower1 > float.Epsilon )
 			{
-				wallsGroup.AddTriangle( topLeftVertex, topRightVertex, bottomLeftVertex );
+				wallsGroup.AddTriangle( topLeftVertex, flip ? bottomLeftVertex : topRightVertex, flip ? topRightVertex : bottomLeftVertex );
 			}
 			else if ( trianglePower1 > float.Epsilon && trianglePower2 > float.Epsilon )
 			{
