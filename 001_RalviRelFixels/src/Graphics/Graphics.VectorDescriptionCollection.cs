@@ -221,6 +221,9 @@ namespace RalviRel.Fixels.Graphics
 
 		public void Dispose()
 		{
+			BufferBinding.Dispose();
+			VertexBuffer.Dispose();
+			IndexBuffer.Dispose();
 		}
 	}
 }

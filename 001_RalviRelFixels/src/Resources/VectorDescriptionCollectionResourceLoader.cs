@@ -11,13 +11,17 @@ namespace RalviRel.Fixels.Resources
 		public Type ResourceType { get { return typeof( VectorDescriptionCollection ); } }
 
 		/// <summary>
-		/// The stream is disposed here once parsed, so callers must not reuse it.
+		/// The stream is disposed here once parsed, or when parsing fails, so callers must not reuse
+		/// it.
 		/// </summary>
 		public IDisposable LoadResource( Stream stream, ResourceLoadData data )
 		{
-			XDocument doc = XDocument.Load( stream );
-			SvgDocument svgDoc = SvgDocument.FromXDocument( doc );
-			stream.Dispose();
+			SvgDocument svgDoc;
+			using ( stream )
+			{
+				XDocument doc = XDocument.Load( stream );
+				svgDoc = SvgDocument.FromXDocument( doc );
+			}
 
 			return new VectorDescriptionCollection( data.GraphicsDevice, svgDoc );
 		}

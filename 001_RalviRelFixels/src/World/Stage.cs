@@ -258,6 +258,7 @@ namespace RalviRel.Fixels.World
 
             // Remove the terrain.
             Terrain = null;
+            terrainDescription = null;
             MapName = null;
 
             // Reset the next entity handle.
@@ -525,10 +526,11 @@ namespace RalviRel.Fixels.World
         /// </summary>
         public void Dispose()
         {
+            // Unload the map, which releases the entities and terrain buffers.
+            Unload();
+
             // Release resource manager and render manager.
             Resources.Dispose();
-            // Only the two managers are released here. Entities and terrain buffers are released
-            // only by Unload.
             RenderManager.Dispose();
         }
 
