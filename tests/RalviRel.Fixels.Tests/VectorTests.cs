@@ -109,6 +109,7 @@ namespace RalviRel.Fixels.Tests
         [InlineData("M0,0 C0,4 4,4 4,0", 4.0f, 0.0f, 3.0f, 4.0f, 0.0f)]
         [InlineData("M0,0 l1,0 c0,4 3,4 3,0", 4.0f, 0.0f, 3.0f, 4.0f, 0.0f)]
         [InlineData("M1,1 l2,0 0,2 z l1,0", 1.0f, 0.0f, 2.0f, 2.0f, 2.0f)]
+        [InlineData("M1,1 l2,0 0,2 z 5,5 l1,0", 1.0f, 0.0f, 2.0f, 2.0f, 2.0f)]
         public void PathCommandsPlaceTheirPoints(string d, float lastX, float lastY, float maxY, float width, float height)
         {
             var collection = Parse("<g id=\"g\"><path d=\"" + d + "\"/></g>");

@@ -195,6 +195,7 @@ namespace RalviRel.Fixels.Graphics
 								break;
 
 							default:
+								++j;
 								break;
 						}
 					}

@@ -103,6 +103,7 @@ namespace RalviRel.Fixels.Resources
                             i += 2;
                             break;
                         case SvgPathCommandType.End:
+                            i++;
                             break;
                     }
                 }
