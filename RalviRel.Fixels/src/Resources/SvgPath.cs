@@ -50,56 +50,50 @@ namespace RalviRel.Fixels.Resources
                     {
                         case SvgPathCommandType.AbsoluteMoveTo:
                         case SvgPathCommandType.AbsoluteLineTo:
-                            var v0 = command.Arguments[i];
-                            bounds = bounds.Expand(v0);
-                            last = v0;
+                            var absolutePoint = command.Arguments[i];
+                            bounds = bounds.Expand(absolutePoint);
+                            last = absolutePoint;
                             if (i == 0 && command.Command == SvgPathCommandType.AbsoluteMoveTo)
                             {
-                                start = v0;
+                                start = absolutePoint;
                             }
                             i++;
                             break;
                         case SvgPathCommandType.RelativeMoveTo:
                         case SvgPathCommandType.RelativeLineTo:
-                            var v1 = command.Arguments[i] + last;
-                            bounds = bounds.Expand(v1);
-                            last = v1;
+                            var relativePoint = command.Arguments[i] + last;
+                            bounds = bounds.Expand(relativePoint);
+                            last = relativePoint;
                             if (i == 0 && command.Command == SvgPathCommandType.RelativeMoveTo)
                             {
-                                start = v1;
+                                start = relativePoint;
                             }
                             i++;
                             break;
                         case SvgPathCommandType.AbsoluteCubicCurve:
-                            var v2 = command.Arguments[i];
-                            var v3 = command.Arguments[i + 1];
-                            var v4 = command.Arguments[i + 2];
-                            bounds = bounds.Expand(v4);
-                            last = v4;
+                            var absoluteCubicEnd = command.Arguments[i + 2];
+                            bounds = bounds.Expand(absoluteCubicEnd);
+                            last = absoluteCubicEnd;
                             i += 3;
                             break;
                         case SvgPathCommandType.RelativeCubicCurve:
                             // All three points are relative to the same start point, not to each
-                            // other.
-                            var v5 = command.Arguments[i] + last;
-                            var v6 = command.Arguments[i + 1] + last;
-                            var v7 = command.Arguments[i + 2] + last;
-                            bounds = bounds.Expand(v7);
-                            last = v7;
+                            // other, so the end point is the third plus last.
+                            var relativeCubicEnd = command.Arguments[i + 2] + last;
+                            bounds = bounds.Expand(relativeCubicEnd);
+                            last = relativeCubicEnd;
                             i += 3;
                             break;
                         case SvgPathCommandType.AbsoluteQuadraticCurve:
-                            var v8 = command.Arguments[i];
-                            var v9 = command.Arguments[i + 1];
-                            bounds = bounds.Expand(v9);
-                            last = v9;
+                            var absoluteQuadraticEnd = command.Arguments[i + 1];
+                            bounds = bounds.Expand(absoluteQuadraticEnd);
+                            last = absoluteQuadraticEnd;
                             i += 2;
                             break;
                         case SvgPathCommandType.RelativeQuadraticCurve:
-                            var v10 = command.Arguments[i] + last;
-                            var v11 = command.Arguments[i + 1] + last;
-                            bounds = bounds.Expand(v11);
-                            last = v11;
+                            var relativeQuadraticEnd = command.Arguments[i + 1] + last;
+                            bounds = bounds.Expand(relativeQuadraticEnd);
+                            last = relativeQuadraticEnd;
                             i += 2;
                             break;
                         case SvgPathCommandType.End:
