@@ -67,30 +67,25 @@ namespace RalviRel.Fixels.Graphics
 					if ( cell.TopRight > leftCell.BottomRight
 						|| cell.TopLeft > leftCell.BottomLeft )
 					{
-						float cellTopRight = cell.TopRight;
-						float cellTopLeft = cell.TopLeft;
-						float leftCellBottomRight = leftCell.BottomRight;
-						float leftCellBottomLeft = leftCell.BottomLeft;
-
 						TerrainVertex topRightVertex = new TerrainVertex
 						{
-							Position = new Vector3( x + 1, cellTopRight, y ),
-							Texture = new Vector2( x + 1, cellTopRight )
+							Position = new Vector3( x + 1, cell.TopRight, y ),
+							Texture = new Vector2( x + 1, cell.TopRight )
 						};
 						TerrainVertex topLeftVertex = new TerrainVertex
 						{
-							Position = new Vector3( x, cellTopLeft, y ),
-							Texture = new Vector2( x, cellTopLeft )
+							Position = new Vector3( x, cell.TopLeft, y ),
+							Texture = new Vector2( x, cell.TopLeft )
 						};
 						TerrainVertex bottomRightVertex = new TerrainVertex
 						{
-							Position = new Vector3( x + 1, leftCellBottomRight, y ),
-							Texture = new Vector2( x + 1, leftCellBottomRight)
+							Position = new Vector3( x + 1, leftCell.BottomRight, y ),
+							Texture = new Vector2( x + 1, leftCell.BottomRight)
 						};
 						TerrainVertex bottomLeftVertex = new TerrainVertex
 						{
-							Position = new Vector3( x, leftCellBottomLeft, y ),
-							Texture = new Vector2( x, leftCellBottomLeft )
+							Position = new Vector3( x, leftCell.BottomLeft, y ),
+							Texture = new Vector2( x, leftCell.BottomLeft )
 						};
 
 						AddWall( topRightVertex, topLeftVertex, bottomRightVertex, bottomLeftVertex, false );
@@ -100,30 +95,25 @@ namespace RalviRel.Fixels.Graphics
 					if ( cell.BottomRight > rightCell.TopRight
 						|| cell.BottomLeft > rightCell.TopLeft )
 					{
-						float cellBottomRight = cell.BottomRight;
-						float cellBottomLeft = cell.BottomLeft;
-						float rightCellTopRight = rightCell.TopRight;
-						float rightCellTopLeft = rightCell.TopLeft;
-
 						TerrainVertex topRightVertex = new TerrainVertex
 						{
-							Position = new Vector3( x + 1, cellBottomRight, y + 1 ),
-							Texture = new Vector2( x + 1, cellBottomRight )
+							Position = new Vector3( x + 1, cell.BottomRight, y + 1 ),
+							Texture = new Vector2( x + 1, cell.BottomRight )
 						};
 						TerrainVertex topLeftVertex = new TerrainVertex
 						{
-							Position = new Vector3( x, cellBottomLeft, y + 1 ),
-							Texture = new Vector2( x, cellBottomLeft )
+							Position = new Vector3( x, cell.BottomLeft, y + 1 ),
+							Texture = new Vector2( x, cell.BottomLeft )
 						};
 						TerrainVertex bottomRightVertex = new TerrainVertex
 						{
-							Position = new Vector3( x + 1, rightCellTopRight, y + 1 ),
-							Texture = new Vector2( x + 1, rightCellTopRight )
+							Position = new Vector3( x + 1, rightCell.TopRight, y + 1 ),
+							Texture = new Vector2( x + 1, rightCell.TopRight )
 						};
 						TerrainVertex bottomLeftVertex = new TerrainVertex
 						{
-							Position = new Vector3( x, rightCellTopLeft, y + 1 ),
-							Texture = new Vector2( x, rightCellTopLeft )
+							Position = new Vector3( x, rightCell.TopLeft, y + 1 ),
+							Texture = new Vector2( x, rightCell.TopLeft )
 						};
 
 						AddWall( topRightVertex, topLeftVertex, bottomRightVertex, bottomLeftVertex, false );
@@ -133,30 +123,25 @@ namespace RalviRel.Fixels.Graphics
 					if ( cell.TopRight > topCell.TopLeft
 						|| cell.BottomRight > topCell.BottomLeft )
 					{
-						float cellTopRight = cell.TopRight;
-						float cellBottomRight = cell.BottomRight;
-						float topCellTopLeft = topCell.TopLeft;
-						float topCellBottomLeft = topCell.BottomLeft;
-
 						TerrainVertex topRightVertex = new TerrainVertex
 						{
-							Position = new Vector3( x + 1, cellTopRight, y ),
-							Texture = new Vector2( x, cellTopRight ),
+							Position = new Vector3( x + 1, cell.TopRight, y ),
+							Texture = new Vector2( x, cell.TopRight ),
 						};
 						TerrainVertex topLeftVertex = new TerrainVertex
 						{
-							Position = new Vector3( x + 1, cellBottomRight, y + 1 ),
-							Texture = new Vector2( x + 1, cellBottomRight ), 
+							Position = new Vector3( x + 1, cell.BottomRight, y + 1 ),
+							Texture = new Vector2( x + 1, cell.BottomRight ), 
 						};
 						TerrainVertex bottomRightVertex = new TerrainVertex
 						{
-							Position = new Vector3( x + 1, topCellTopLeft, y ),
-							Texture = new Vector2( x, topCellTopLeft ),
+							Position = new Vector3( x + 1, topCell.TopLeft, y ),
+							Texture = new Vector2( x, topCell.TopLeft ),
 						};
 						TerrainVertex bottomLeftVertex = new TerrainVertex
 						{
-							Position = new Vector3( x + 1, topCellBottomLeft, y + 1 ),
-							Texture = new Vector2( x + 1, topCellBottomLeft ),
+							Position = new Vector3( x + 1, topCell.BottomLeft, y + 1 ),
+							Texture = new Vector2( x + 1, topCell.BottomLeft ),
 						};
 						
 						// This wall's corners are given in a different order from the others, so
@@ -168,30 +153,25 @@ namespace RalviRel.Fixels.Graphics
 					if ( cell.TopLeft > bottomCell.TopRight
 						|| cell.BottomLeft > bottomCell.BottomRight )
 					{
-						float cellTopLeft = cell.TopLeft;
-						float cellBottomLeft = cell.BottomLeft;
-						float bottomCellTopRight = bottomCell.TopRight;
-						float bottomCellBottomRight = bottomCell.BottomRight;
-
 						TerrainVertex topRightVertex = new TerrainVertex
 						{
-							Position = new Vector3( x, cellBottomLeft, y + 1 ),
-							Texture = new Vector2( x, cellBottomLeft ),
+							Position = new Vector3( x, cell.BottomLeft, y + 1 ),
+							Texture = new Vector2( x, cell.BottomLeft ),
 						};
 						TerrainVertex topLeftVertex = new TerrainVertex
 						{
-							Position = new Vector3( x, cellTopLeft, y ),
-							Texture = new Vector2( x + 1, cellTopLeft ),
+							Position = new Vector3( x, cell.TopLeft, y ),
+							Texture = new Vector2( x + 1, cell.TopLeft ),
 						};
 						TerrainVertex bottomRightVertex = new TerrainVertex
 						{
-							Position = new Vector3( x, bottomCellBottomRight, y + 1 ),
-							Texture = new Vector2( x, bottomCellBottomRight ),
+							Position = new Vector3( x, bottomCell.BottomRight, y + 1 ),
+							Texture = new Vector2( x, bottomCell.BottomRight ),
 						};
 						TerrainVertex bottomLeftVertex = new TerrainVertex
 						{
-							Position = new Vector3( x, bottomCellTopRight, y ),
-							Texture = new Vector2( x + 1, bottomCellTopRight ),
+							Position = new Vector3( x, bottomCell.TopRight, y ),
+							Texture = new Vector2( x + 1, bottomCell.TopRight ),
 						};
 
 						AddWall( topRightVertex, topLeftVertex, bottomRightVertex, bottomLeftVertex, false );
@@ -240,28 +220,28 @@ namespace RalviRel.Fixels.Graphics
 			TerrainVertex bottomRightVertex, TerrainVertex bottomLeftVertex, bool flip )
 		{
 			float a, b, c;
-			float trianglePower1, trianglePower2;
+			float triangleArea1, triangleArea2;
 
 			a = (topLeftVertex.Position - topRightVertex.Position).Length();
 			b = (topRightVertex.Position - bottomLeftVertex.Position).Length();
 			c = (bottomLeftVertex.Position - topLeftVertex.Position).Length();
-			trianglePower1 = MathHelper.GetTriangleArea( a, b, c );
+			triangleArea1 = MathHelper.GetTriangleArea( a, b, c );
 			a = (topRightVertex.Position - bottomRightVertex.Position).Length();
 			b = (bottomRightVertex.Position - bottomLeftVertex.Position).Length();
 			c = (bottomLeftVertex.Position - topRightVertex.Position).Length();
-			trianglePower2 = MathHelper.GetTriangleArea( a, b, c );
+			triangleArea2 = MathHelper.GetTriangleArea( a, b, c );
 
 			// Area at or below float.Epsilon counts as zero; if both halves are zero nothing is
 			// added.
-			if ( trianglePower1 < float.Epsilon && trianglePower2 > float.Epsilon )
+			if ( triangleArea1 < float.Epsilon && triangleArea2 > float.Epsilon )
 			{
 				wallsGroup.AddTriangle( topRightVertex, flip ? bottomLeftVertex : bottomRightVertex, flip ? bottomRightVertex : bottomLeftVertex );
 			}
-			else if ( trianglePower2 < float.Epsilon && trianglePower1 > float.Epsilon )
+			else if ( triangleArea2 < float.Epsilon && triangleArea1 > float.Epsilon )
 			{
 				wallsGroup.AddTriangle( topLeftVertex, flip ? bottomLeftVertex : topRightVertex, flip ? topRightVertex : bottomLeftVertex );
 			}
-			else if ( trianglePower1 > float.Epsilon && trianglePower2 > float.Epsilon )
+			else if ( triangleArea1 > float.Epsilon && triangleArea2 > float.Epsilon )
 			{
 				wallsGroup.AddQuad( topRightVertex, topLeftVertex,
 					bottomRightVertex, bottomLeftVertex, flip );
