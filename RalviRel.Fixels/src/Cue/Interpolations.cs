@@ -93,18 +93,18 @@ namespace RalviRel.Fixels.Cue
                 throw new InvalidCastException();
 
             // Get the information required.
-            PropertyInfo pi = AnimatableInstance.Instance.GetType().GetProperty(Property);
+            PropertyInfo property = AnimatableInstance.Instance.GetType().GetProperty(Property);
 
             // Build an expression representing the setter.
-            var v1 = Expression.Parameter(AnimatableInstance.Instance.GetType());
-            var v2 = Expression.Parameter(typeof(C));
+            var instance = Expression.Parameter(AnimatableInstance.Instance.GetType());
+            var value = Expression.Parameter(typeof(C));
             // GetProperty returns null for an unknown name, so the property must exist with a
             // public setter. Its type must be exactly C for the expression to build.
-            var ex = Expression.Call(v1, pi.GetSetMethod(), v2);
-            var lm = Expression.Lambda<Action<I, C>>(ex, v1, v2);
+            var setterCall = Expression.Call(instance, property.GetSetMethod(), value);
+            var setter = Expression.Lambda<Action<I, C>>(setterCall, instance, value);
 
             // Compile the lambda and convert it to a delegate.
-            SetMethod = lm.Compile();
+            SetMethod = setter.Compile();
         }
 
         /// <summary>

@@ -66,11 +66,11 @@ namespace RalviRel.Fixels.Cue
 		{
 			Matrix[] mats = new Matrix[this.bones.Length];
 			for (int i = 0; i < this.bones.Length; i++) {
-				Vector2 anchor = new Vector2(bones[i].Bone.Anchor.X, bones[i].Bone.Anchor.Y);
-				Vector2 ipos = new Vector2(bones[i].Transform.Position.X, bones[i].Transform.Position.Y);
+				Vector2 anchor = bones[i].Bone.Anchor;
+				Vector2 position = bones[i].Transform.Position;
 				float angle = bones[i].Transform.Angle;
 				
-				mats[i] = Matrix.Translation(new Vector3(anchor + ipos)) * Matrix.Rotation(Vector3.UnitZ, angle) * Matrix.Translation(new Vector3(-anchor));
+				mats[i] = Matrix.Translation(new Vector3(anchor + position)) * Matrix.Rotation(Vector3.UnitZ, angle) * Matrix.Translation(new Vector3(-anchor));
 				// The parent's matrix must already be computed, so bones must be ordered with
 				// parents before children.
 				if (bones[i].Bone.Parent >= 0) {

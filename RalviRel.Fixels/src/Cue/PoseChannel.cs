@@ -32,14 +32,14 @@ namespace RalviRel.Fixels.Cue
 			// From, To and bindPose must hold at least as many bones as the animated pose.
 			for ( int i = 0; i < instance.Count; i++ )
 			{
-				BoneReference reference = From[ i ];
-				BoneReference reference2 = To[ i ];
+				BoneReference from = From[ i ];
+				BoneReference to = To[ i ];
 				instance[ i ].Transform = new BoneTransform()
 				{
 					Angle = bindPose[ i ].Transform.Angle
-						+ Spinor.Slerp( new Spinor( reference.Transform.Angle ), new Spinor( reference2.Transform.Angle ), mu ).Angle(),
+						+ Spinor.Slerp( new Spinor( from.Transform.Angle ), new Spinor( to.Transform.Angle ), mu ).Angle(),
 					Position = bindPose[ i ].Transform.Position
-						+ Vector2.Lerp( reference.Transform.Position, reference2.Transform.Position, mu )
+						+ Vector2.Lerp( from.Transform.Position, to.Transform.Position, mu )
 				};
 			}
 		}

@@ -121,14 +121,12 @@ namespace RalviRel.Fixels.Cue
 
 			int i = 0;
 
-			int bindex;
-
 			foreach (var zOrderElement in zOrderElements)
 			{
 				// Bone indices in the file start at 1, so subtracting one gives an array index.
 				// The position in z-order becomes Depth, starting at 0.
-				bindex = int.Parse(zOrderElement.Attribute("bone").Value, CultureInfo.InvariantCulture) - 1;
-				skeleton.bones[bindex].Depth = i;
+				int boneIndex = int.Parse(zOrderElement.Attribute("bone").Value, CultureInfo.InvariantCulture) - 1;
+				skeleton.bones[boneIndex].Depth = i;
 				i++;
 			}
 
@@ -140,7 +138,7 @@ namespace RalviRel.Fixels.Cue
 				var frameElements = animationElement.Element("frames").Elements("frame");
 				poses = new Pose[frameElements.Count()];
 
-				var z = 0;
+				var frameIndex = 0;
 
 				foreach (var frameElement in frameElements)
 				{
@@ -170,7 +168,7 @@ namespace RalviRel.Fixels.Cue
 						};
 					}
 
-					poses[z++] = new Pose(boneReferences);
+					poses[frameIndex++] = new Pose(boneReferences);
 				}
 
 				KeyFrame[] keyFrames = new KeyFrame[poses.Length];
