@@ -111,10 +111,9 @@ namespace RalviRel.Fixels.Graphics
 
 		public IEnumerator<Description<D>> GetEnumerator()
 		{
-			// This cast relies on List<D>.Enumerator, a struct, being boxed. It assumes the boxed
-			// enumerator can be cast to IEnumerator<Description<D>>, which holds when D derives
-			// from Description<D>.
-			return (IEnumerator<Description<D>>)(object)descriptionCollection.GetEnumerator();
+			// The list's enumerator is boxed, and since D derives from Description<D> an
+			// IEnumerator<D> is also an IEnumerator<Description<D>>.
+			return descriptionCollection.GetEnumerator();
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()

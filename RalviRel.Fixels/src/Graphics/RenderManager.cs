@@ -46,8 +46,8 @@ namespace RalviRel.Fixels.Graphics
             // Default 2D projection maps one unit to one pixel across the display width and
             // height, with depth -1 to 1.
             SetProperty("2D/Projection", Matrix.Orthographic(0.0f,
-                (float)GraphicsDevice.Display.Settings.Width, 0.0f,
-                (float)GraphicsDevice.Display.Settings.Height, -1.0f, 1.0f));
+                GraphicsDevice.Display.Settings.Width, 0.0f,
+                GraphicsDevice.Display.Settings.Height, -1.0f, 1.0f));
         }
 
         #endregion

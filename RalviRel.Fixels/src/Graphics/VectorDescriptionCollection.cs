@@ -25,8 +25,8 @@ namespace RalviRel.Fixels.Graphics
 			var builder = new QuadraticPathBuilder<QuadraticPathVertex, QuadraticEmptyUserdata>(graphicsDevice, new QuadraticPathVertexDeclFormatter(), null);
 			// Nested groups also appear here, so each gets its own description as well as
 			// contributing paths to its ancestors.
-			var gs = document.GetElements("g").Select(g => g as SvgContainer).Where(g => g != null).ToArray();
-			foreach (var container in gs) {
+			var groups = document.GetElements("g").Select(g => g as SvgContainer).Where(g => g != null).ToArray();
+			foreach (var container in groups) {
 				var bounds = container.GetBounds();
 				var paths = new List<PathInfo>();
 				// Translating by the negative bounds corner places each group's top-left at the

@@ -29,8 +29,8 @@ namespace RalviRel.Fixels.Graphics
 				{
 					vertices[ y * quality + x ] = new WaterVertex
 					{
-						Position =  new Vector2( (float) x / (float) ( quality - 1 ), (float) y / (float) ( quality - 1 ) ),
-						Parameter = new Vector2( (float) x / (float) ( quality - 1 ), (float) y / (float) ( quality - 1 ) ),
+						Position =  new Vector2( (float) x / ( quality - 1 ), (float) y / ( quality - 1 ) ),
+						Parameter = new Vector2( (float) x / ( quality - 1 ), (float) y / ( quality - 1 ) ),
 					};
 				}
 			}

@@ -32,16 +32,16 @@ namespace RalviRel.Fixels.Input
         {
             get
             {
-                var sticks = JoystickAxis.Zero;
+                var axis = JoystickAxis.Zero;
                 if (this.sticks.ContainsKey(stick))
                 {
-                    sticks = this.sticks[stick];
+                    axis = this.sticks[stick];
                 }
                 else
                 {
                     this.sticks.Add(stick, JoystickAxis.Zero);
                 }
-                return sticks;
+                return axis;
             }
         }
 

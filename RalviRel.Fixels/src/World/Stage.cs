@@ -403,17 +403,17 @@ namespace RalviRel.Fixels.World
                             isParticle = bool.Parse(description.Attribute("particle-collection").Value);
 
                         // Loop through the collection.
-                        foreach (var name2 in names)
+                        foreach (var descriptionName in names)
                         {
                             // Create a duplicate.
-                            var value = new DescriptionDataWrapper<VectorDescription, VectorRenderer>(collection.GetDescription(name2));
+                            var value = new DescriptionDataWrapper<VectorDescription, VectorRenderer>(collection.GetDescription(descriptionName));
 
                             // Apply particle settings.
                             if (isParticle)
                                 value.Description.World = Matrix.Translation(new Vector3(0.0f, -value.Description.Height, 0.0f));
 
                             // Set the identifier.
-                            value.Identifier = string.Format("{0}/{1}", description.Attribute("id").Value, name2);
+                            value.Identifier = string.Format("{0}/{1}", description.Attribute("id").Value, descriptionName);
 
                             // Add it to the list.
                             data.Add(value);
@@ -450,8 +450,8 @@ namespace RalviRel.Fixels.World
             Camera.Update(delta);
 
             // Update entity descriptions.
-            foreach (var entity in entityDescriptions)
-                entity.Value.Update(delta);
+            foreach (var description in entityDescriptions)
+                description.Value.Update(delta);
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace RalviRel.Fixels.World
             // The water covers twice the terrain size and is shifted back by half of it. For a
             // 64x32 terrain the scale is (128, 64) and the offset is (-32, -16). Time runs at 1/32
             // speed, so 64 seconds gives 2.
-            RenderManager.SetProperty<Vector2>("3D/Water/Scale", new Vector2((float)(Terrain.Width * 2), (float)(Terrain.Height * 2)));
+            RenderManager.SetProperty<Vector2>("3D/Water/Scale", new Vector2(Terrain.Width * 2, Terrain.Height * 2));
             RenderManager.SetProperty<Vector2>("3D/Water/Offset", new Vector2(-Terrain.Width * 0.5f, -Terrain.Height * 0.5f));
             RenderManager.SetProperty<float>("3D/Water/Height", 0.5f);
 
