@@ -15,7 +15,7 @@ namespace RalviRel.Fixels.Core
         /// </summary>
         Active,
         /// <summary>
-        /// Another has is covering this one, preventing it's rendering while still allowing
+        /// Another state is covering this one, preventing its rendering while still allowing
         /// update requests.
         /// </summary>
         Covered

@@ -45,13 +45,13 @@ namespace RalviRel.Fixels.Graphics
 				{
 					// Each point (x,y) but those of the last column and row owns the quad to its
 					// right and below, which reads vertex x+1 and row y+1.
-					int vertIndex = 6*(y * ( quality - 1 ) + x);
-					indices[ vertIndex ] = (uint) (y * quality + x);
-					indices[ vertIndex + 1 ] = (uint) ( ( y + 1 ) * quality + x );
-					indices[ vertIndex + 2 ] = (uint) ( y * quality + x + 1 );
-					indices[ vertIndex + 3 ] = (uint) ( ( y + 1 ) * quality + x );
-					indices[ vertIndex + 4 ] = (uint) ( ( y + 1 ) * quality + x + 1 );
-					indices[ vertIndex + 5 ] = (uint) ( y * quality + x + 1 );
+					int firstIndex = 6*(y * ( quality - 1 ) + x);
+					indices[ firstIndex ] = (uint) (y * quality + x);
+					indices[ firstIndex + 1 ] = (uint) ( ( y + 1 ) * quality + x );
+					indices[ firstIndex + 2 ] = (uint) ( y * quality + x + 1 );
+					indices[ firstIndex + 3 ] = (uint) ( ( y + 1 ) * quality + x );
+					indices[ firstIndex + 4 ] = (uint) ( ( y + 1 ) * quality + x + 1 );
+					indices[ firstIndex + 5 ] = (uint) ( y * quality + x + 1 );
 				}
 			}
 			// Indices are uints, so each takes 4 bytes; this must match the ThirtyTwoBits element
@@ -69,9 +69,9 @@ namespace RalviRel.Fixels.Graphics
 
 			// Defaults are set here so Render can read these properties before any caller sets
 			// them.
-			RenderManager.SetProperty("3D/Water/Time", new Vector2(0.0f, 0.0f));
+			RenderManager.SetProperty("3D/Water/Time", Vector2.Zero);
 			RenderManager.SetProperty<float>("3D/Water/Height", 0.0f );
-			RenderManager.SetProperty<Vector2>("3D/Water/Scale", new Vector2(1.0f, 1.0f) );
+			RenderManager.SetProperty<Vector2>("3D/Water/Scale", Vector2.One );
 			RenderManager.SetProperty<Vector4>("3D/Water/Color", new Vector4(0.22f, 0.44f, 0.78f, 1.0f) );
 			RenderManager.SetProperty<Vector4>("3D/Water/FoamColor", new Vector4(1.0f,1.0f, 1.0f, 1.0f) );
 		}

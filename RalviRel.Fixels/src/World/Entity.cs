@@ -32,7 +32,7 @@ namespace RalviRel.Fixels.World
 		{
 			Handle = handle;
 			Stage = stage;
-			Size = new Vector2(1, 1);
+			Size = Vector2.One;
 		}
 
 		/// <summary>

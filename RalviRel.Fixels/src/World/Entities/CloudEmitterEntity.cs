@@ -22,7 +22,7 @@ namespace RalviRel.Fixels.World.Entities
         public int Density { get; set; }
 
         /// <summary>
-        /// Gets or sets the amount of descriptions/image isntances used for clouds in the cloud layer
+        /// Gets or sets the amount of descriptions/image instances used for clouds in the cloud layer
         /// </summary>
         public int CloudDescriptions { get; set; }
         
@@ -41,7 +41,7 @@ namespace RalviRel.Fixels.World.Entities
         /// </summary>
         public override void Load()
         {
-            // Load the cloud imaegs
+            // Load the cloud images
             for (int i = 0; i < CloudDescriptions; i++)
             {
                 // Resource keys are numbered from 1, so description index 0 holds cloud1.
@@ -87,8 +87,8 @@ namespace RalviRel.Fixels.World.Entities
                     LifeSpan    = float.PositiveInfinity,
                     DescriptionIndex = textureIndex,
                     Position    = new Vector3(posX + x, height, posZ + y),
-                    Velocity    = new Vector3(0, 0, 0),
-                    Scale       = new Vector2(1, 1),
+                    Velocity    = Vector3.Zero,
+                    Scale       = Vector2.One,
                     Color       = Color.White
                 };
             }

@@ -52,8 +52,8 @@ namespace RalviRel.Fixels.World.Entities
                     LifeSpan = float.PositiveInfinity,
                     DescriptionIndex = description,
                     Position = new Vector3(startX + x, h, startY + y),
-                    Velocity = new Vector3(0.0f, 0.0f, 0.0f),
-                    Scale = new Vector2(1.0f, 1.0f),
+                    Velocity = Vector3.Zero,
+                    Scale = Vector2.One,
                     Color = Color.White
                 };
             }
